@@ -5,15 +5,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Comparison = System.Comparison<Player>;
-using Voodoo.Utils;
-using Voodoo.StoreV2;
 using Lean.Localization;
-using Facebook.Unity;
-using Facebook.MiniJSON;
 using UnityEngine.Purchasing;
 using System.IO;
 using UnityEngine.SceneManagement;
-using Voodoo.Sauce.Internal;
 using DG.Tweening;
 
 public class GameManager : MonoBehaviour

@@ -1,4 +1,3 @@
-using Facebook.Unity;
 #if UNITY_EDITOR || UNITY_STANDALONE_WIN || UNITY_IOS || UNITY_ANDROID
 using UnityEngine.Purchasing;
 #endif
@@ -8,11 +7,11 @@ public class IAPManager : MonoBehaviour, IPurchaseDelegate
 {
     void Awake()
     {
-        CyveBex.RegisterPurchaseDelegate(this);
+        VoodooSauce.RegisterPurchaseDelegate(this);
 
         if (PlayerPrefs.GetInt("noAds", 0) == 1)
         {
-            CyveBex.EnablePremium();
+            VoodooSauce.EnablePremium();
         }
     }
 
@@ -20,23 +19,23 @@ public class IAPManager : MonoBehaviour, IPurchaseDelegate
     {
         if (PlayerPrefs.GetInt("noAds", 0) == 1)
         {
-            CyveBex.EnablePremium();
+            VoodooSauce.EnablePremium();
         }
     }
 
     public void BuyProductID(string productId)
     {
-        CyveBex.Purchase(productId);
+        VoodooSauce.Purchase(productId);
     }
 
     public void RestorePurchases()
     {
-        CyveBex.RestorePurchases();
+        VoodooSauce.RestorePurchases();
     }
 
     public void OnPurchaseComplete(string productId)
     {
-        CyveBex.EnablePremium();
+        VoodooSauce.EnablePremium();
         UIManager.instance.noAds.SetActive(false);
     }
 
