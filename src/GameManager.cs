@@ -324,6 +324,7 @@ public class GameManager : MonoBehaviour
         // Each pass starts a fresh coroutine, so this loops for the rest of the session, adding at
         // most one bot every 5 seconds.
         StartCoroutine(SpawnBotsRoutine());
+        StartCoroutine(UpdateScoreRoutine());
 
         playerScorePosition = scoreSlotPlayer.transform.position;
         resetNextInterstitialTime();
@@ -1050,6 +1051,7 @@ public class GameManager : MonoBehaviour
         QuestManager.instance.AddData("killsForPacifist", kill);
 
         SaveProgress();
+        if (ShouldShowRater()) StartCoroutine(OpenRaterDelayed());
 
         GameOver.instance.PlayReturnToMenuAnimation();
     }

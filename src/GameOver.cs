@@ -163,6 +163,8 @@ public class GameOver : MonoBehaviour
         killCoins.text = Utils.IntToStringSpecial(killM);
         diamondCoins.text = Utils.IntToStringSpecial(diamondM);
         this.totalCoins.text = Utils.IntToStringSpecial(totalCoins);
+        GameManager.instance.AddCoins(totalCoins);
+        StartCoroutine(CountTo(GameManager.instance.coins - totalCoins, GameManager.instance.coins));
 
         string nonRoundedString = nonRounded.ToString("F2");
         scoreText.text = nonRoundedString + "%";

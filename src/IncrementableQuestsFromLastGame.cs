@@ -461,7 +461,7 @@ public class QuestPacifist : Quest
         return percScore;
     }
 
-    public virtual bool IsValid()
+    public override bool IsValid()
     {
         // The quest is valid only when the score percent is reached and no kills have been
         // recorded.

@@ -88,6 +88,11 @@ public class QuestManager : MonoBehaviour {
 			return;
 		initialised = true;
 
+        for (int i = 0; i < UISlots.Count; i++)
+        {
+            questSlots.Add(UISlots[i].GetComponent<QuestSlot>());
+            questSlots[i].index = i;
+        }
         UpdateQuestsDatas();
 
 		//On valide les quetes deja completées par l'avatar
@@ -393,9 +398,9 @@ public class QuestManager : MonoBehaviour {
 
     public void DeleteData(string key)
     {
-        if(dataStore.ContainsKey(key))
+        if(dataStore.ContainsKey("Quest_" + key))
         {
-            dataStore.Remove(key);
+            dataStore.Remove("Quest_" + key);
         }
     }
 
@@ -480,6 +485,7 @@ public class QuestManager : MonoBehaviour {
 
 	public void ReinitPersistantCounter(string key)
 	{
+		PlayerPrefs.SetInt("Quest_" + key, 0);
 	}
 
 	#endregion

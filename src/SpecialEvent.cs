@@ -1,0 +1,6 @@
+public enum SpecialEvent
+{
+    None,
+    Christmas,
+    StValentin
+}
