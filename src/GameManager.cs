@@ -740,10 +740,6 @@ public class GameManager : MonoBehaviour
                     }
                     g.GetComponent<ScoreSlot>().SetWidth(prop);
                 }
-                else
-                {
-                    break;
-                }
                 rank++;
             }
             // Rows past the number of ranked players are hidden, so fewer than five players leave

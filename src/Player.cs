@@ -55,12 +55,19 @@ public class Player : MonoBehaviour
     Vector3 swipeStart;
     bool swiping;
 
+    /// <summary>
+    /// Registered as soon as it exists, so GameManager's bot cap counts it from the same frame.
+    /// </summary>
+    void Awake()
+    {
+        playerId = ++lastPlayerId;
+        GameManager.instance.AddPlayer(this);
+    }
+
     void Start()
     {
         ia = GetComponent<IA>();
         baseScale = transform.localScale;
-        playerId = ++lastPlayerId;
-        GameManager.instance.AddPlayer(this);
         color = ColorManager.instance.GetColor();
         if (!isPlayer)
         {

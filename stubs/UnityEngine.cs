@@ -75,9 +75,7 @@ namespace UnityEngine
         internal List<Component> comps = new List<Component>(3);
         internal Transform rt;
         internal bool self = true, keep;
-        string tagV = "Untagged";
-
-        public GameObject() : this("New Game Object") { }
+        public string tag = "Untagged";
 
         public GameObject(string name)
         {
@@ -90,7 +88,7 @@ namespace UnityEngine
         {
             nameV = source.nameV;
             self = source.self;
-            tagV = source.tagV;
+            tag = source.tag;
         }
 
         public override string name
@@ -104,7 +102,6 @@ namespace UnityEngine
             }
         }
 
-        public string tag { get { return tagV; } set { tagV = value; } }
         public Transform transform { get { return rt; } }
         public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return self; } }
@@ -128,7 +125,6 @@ namespace UnityEngine
             self = value;
             Host.ActivityChanged(this, was);
         }
-
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
@@ -443,7 +439,6 @@ namespace UnityEngine
         static Host()
         {
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
-            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         }
 
         public static void RegisterScene(int buildIndex, string name, Action build)
@@ -857,6 +852,7 @@ namespace UnityEngine
                 foreach (object e in (IList)v) list.Add(Remap(e, map));
                 return list;
             }
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(HashSet<>)) return Activator.CreateInstance(t, v);
             if (v is IDictionary)
             {
                 IDictionary d = (IDictionary)Activator.CreateInstance(t);

@@ -123,6 +123,19 @@ public static class World
     }
 
     /// <summary>
+    /// Straight into the nearer side wall, until the human stops.
+    /// </summary>
+    public static void Crash()
+    {
+        Player p = Human;
+        Walk(CellManager.instance.ConvertIDToCellCoord(p.currentCellId).x < 40 ? CellManager.LEFT : CellManager.RIGHT);
+        for (int f = 0; f < 600 && !p.died && !UIManager.instance.extraLifeBackground.activeSelf; f++)
+        {
+            Frame();
+        }
+    }
+
+    /// <summary>
     /// Out of the 3x3 home and back around a 3x3 square, toward the grid's middle: 9 trail cells
     /// and the 3 they enclose.
     /// </summary>
