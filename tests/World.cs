@@ -15,6 +15,11 @@ public static class World
 {
     static StringWriter log;
 
+    /// <summary>
+    /// Runs once the scene is loaded and awake, before its first frame.
+    /// </summary>
+    public static Action BeforeStart;
+
     public static string Log { get { return log.ToString(); } }
 
     public static Player Human { get { return CellManager.instance.mainPlayer == null ? null : CellManager.instance.mainPlayer.GetComponent<Player>(); } }
@@ -73,6 +78,11 @@ public static class World
         if (bots >= 0)
         {
             GameManager.instance.nbBot = bots;
+        }
+        if (BeforeStart != null)
+        {
+            BeforeStart();
+            BeforeStart = null;
         }
         Wait(0.1f);
     }
