@@ -9,7 +9,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Linear, OutQuad, OutBack, InOutBounce }
+    public enum Ease { OutQuad, OutBack, InOutBounce }
 
     public class Tween
     {
@@ -17,7 +17,7 @@ namespace DG.Tweening
         internal Ease ease = Ease.OutQuad;
         internal bool killed, inSequence;
 
-        public void Kill(bool complete = false) { killed = true; }
+        public void Kill() { killed = true; }
 
         /// <summary>Advances by dt; true once finished, with the time left over.</summary>
         internal virtual bool Advance(float dt, out float left) { left = dt; return true; }
@@ -63,7 +63,6 @@ namespace DG.Tweening
         {
             switch (ease)
             {
-                case Ease.Linear: return t;
                 case Ease.OutBack: t -= 1f; return 1f + 2.70158f * t * t * t + 1.70158f * t * t;
                 case Ease.InOutBounce: return t < 0.5f ? (1f - OutBounce(1f - 2f * t)) / 2f : (1f + OutBounce(2f * t - 1f)) / 2f;
                 default: return t * (2f - t);
