@@ -1,6 +1,6 @@
 // Stand-in for the publisher's SDK (ads, analytics, GDPR, cross-promo, billing): a plain stand-in so the
-// project's code runs without the real SDK. Ads end at once, events are logged, billing answers unpaid:
-// only a test's own CompletePurchase call makes a purchase succeed.
+// project's code runs without the real SDK. Ads end at once, events are logged; billing answers unpaid:
+// Purchase is declined and RestorePurchases restores nothing.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -47,13 +47,6 @@ public static class VoodooSauce
     }
 
     public static void RestorePurchases() { Log("restore purchases: nothing to restore"); }
-
-    /// <summary>Test hook: the store reports a completed purchase.</summary>
-    public static void CompletePurchase(string productId)
-    {
-        Log("purchase " + productId + " complete");
-        if (purchaseDelegate != null) purchaseDelegate.OnPurchaseComplete(productId);
-    }
 
     public static bool IsRewardedVideoAvailable() { return rewardedVideoAvailable; }
 

@@ -138,7 +138,7 @@ public class MenuJobTests
             Assert.False(VoodooSauce.IsPremium());
             Assert.True(UIManager.instance.noAds.activeSelf);
 
-            VoodooSauce.CompletePurchase("noads");
+            iap.OnPurchaseComplete("noads");
             Assert.True(VoodooSauce.IsPremium());
             Assert.False(UIManager.instance.noAds.activeSelf);
             GameManager.instance.LoadProgress();
