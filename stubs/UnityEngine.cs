@@ -524,6 +524,7 @@ namespace UnityEngine
 
         public static void Frame(float deltaTime)
         {
+            DestroyDue();
             frameCount++;
             Time.Advance(deltaTime);
             Input.Tick();
@@ -568,10 +569,7 @@ namespace UnityEngine
                 if (((Behaviour)t.target).en && t.target.go.activeInHierarchy) SendMessage(t.target.go, t.method);
             });
 
-            List<KeyValuePair<Object, float>> due = destroyQueue.Where(d => d.Value <= Time.time).ToList();
-            destroyQueue.RemoveAll(d => d.Value <= Time.time);
-            foreach (KeyValuePair<Object, float> d in due) DestroyNow(d.Key);
-            Compact();
+            DestroyDue();
 
             if (pendingScene >= 0)
             {
@@ -579,6 +577,15 @@ namespace UnityEngine
                 pendingScene = -1;
                 Load(index, pendingAdditive);
             }
+        }
+
+        /// <summary>Applies the due Destroy calls: at the end of a frame, and before a frame for those made between frames.</summary>
+        static void DestroyDue()
+        {
+            List<KeyValuePair<Object, float>> due = destroyQueue.Where(d => d.Value <= Time.time).ToList();
+            destroyQueue.RemoveAll(d => d.Value <= Time.time);
+            foreach (KeyValuePair<Object, float> d in due) DestroyNow(d.Key);
+            Compact();
         }
 
         static void RunUpdaters(Func<TypeInfo, MethodInfo> pick)

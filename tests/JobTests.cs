@@ -211,7 +211,10 @@ public class JobTests
             GameManager.instance.SaveProgress();
             Player[] before = GameManager.instance.GetPlayers().ToArray();
             ModeManager.instance.OnModeButton(ModeManager.HARD_MODE);
-            World.Frame();
+            ModeManager.instance.OnModeButton(ModeManager.HARD_MODE);
+            World.Wait(1);
+            Assert.DoesNotContain("Exception", World.Log);
+            Assert.All(CellManager.instance.cellsList.Where(c => c.owner != 0), c => Assert.NotNull(GameManager.instance.GetPlayerById(c.owner)));
             Assert.Equal(ModeManager.HARD_MODE, ModeManager.GetMode());
             Assert.DoesNotContain(before[1], GameManager.instance.GetPlayers());
             Assert.Equal(UIManager.instance.fondHard, UIManager.instance.menuBackground.GetComponent<Image>().sprite);
