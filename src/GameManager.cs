@@ -560,6 +560,10 @@ public class GameManager : MonoBehaviour
         SoundManager.Instance.Play(PaperSoundsEnum.interface_startgame);
         gameStartTime = Time.time;
         SpawnPlayer();
+        if (QuestManager.qenabled && QuestManager.instance != null)
+        {
+            QuestManager.instance.DisplayQuestRecap();
+        }
     }
     /// <summary>
     /// With rewardedVideoMode 2, which Start forces, declining the extra life kills the player. Any

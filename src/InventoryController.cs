@@ -56,8 +56,7 @@ public class InventoryController : MonoBehaviour
         // that is 110.
         item0Offset = 0.5f * itemPadding;
 
-        // The panel starts empty, so the first Reload instantiates every tile. Reuse by child
-        // index only happens on later reloads.
+        // The panel starts empty; each Reload lays out every tile afresh.
         MyPanel.DetachChildren();
      
         UIManager.instance.currentInventory = this;
@@ -74,6 +73,10 @@ public class InventoryController : MonoBehaviour
         int currentItem = 0;
         int locked = 0;
         avatarArray.Clear();
+
+        // The previous layout's tiles go, so each entry gets a new tile in its slot.
+        Clear();
+        MyPanel.DetachChildren();
 
         // Create a combined inventory (free + purchased)
 
@@ -135,24 +138,14 @@ public class InventoryController : MonoBehaviour
                 // Stores the index in the combined list, not the position in the strip.
                 avatarArray.Add(i);
 
-                // Retrieve or instanciate item
-                GameObject go = null;
-                // Reuse is keyed by list index. Only newly created tiles get AvatarID and a
-                // position, so reused tiles keep where they were first placed.
-                if(MyPanel.childCount > i)
-                {
-                    go = MyPanel.GetChild(i).gameObject;
-                }
-                else
-                {
-                    go = Instantiate(ItemPrefab, Vector3.zero, Quaternion.identity, MyPanel.transform);
-                    RectTransform rt = go.GetComponent<RectTransform>();
-                    InventoryItemController itemController = go.GetComponentInChildren<InventoryItemController>();
-                    itemController.AvatarID = item;
+                // Instanciate item
+                GameObject go = Instantiate(ItemPrefab, Vector3.zero, Quaternion.identity, MyPanel.transform);
+                RectTransform rt = go.GetComponent<RectTransform>();
+                InventoryItemController itemController = go.GetComponentInChildren<InventoryItemController>();
+                itemController.AvatarID = item;
 
-                    Vector2 newPosition = PositionForItem(currentItem);
-                    rt.anchoredPosition = newPosition;
-                }
+                Vector2 newPosition = PositionForItem(currentItem);
+                rt.anchoredPosition = newPosition;
 
                 // True means owned. The tile's Purchasable flag is the inverse and shows the
                 // price.

@@ -61,6 +61,8 @@ public class JobTests
             GameObject.Find("Nickname").GetComponent<InputField>().text = "Bob";
             Player p = World.Play();
             Assert.Equal("Bob", p.name);
+            Transform recap = UIManager.instance.Canvas.transform.Find("QuestRecapPopup(Clone)");
+            Assert.True(recap);
             Assert.False(UIManager.instance.menu.activeSelf);
             World.Loop();
             Assert.Equal(21, p.score);
@@ -71,6 +73,7 @@ public class JobTests
             World.Crash();
             Assert.True(p.died);
             Assert.True(GameOver.instance.gameOver.activeSelf);
+            Assert.False(recap);
             Assert.Equal(3, GameManager.instance.coins);
             World.Wait(5.6f);
             Assert.Contains("VoodooSauce: interstitial", World.Log);
@@ -236,11 +239,15 @@ public class JobTests
             UIManager.instance.ShowInventoryPopup();
             World.Frame();
             InventoryController store = InventoryController.instance;
-            InventoryItemController[] tiles = store.MyPanel.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.GetComponent<InventoryItemController>()).Where(c => c != null).ToArray();
+            Func<InventoryItemController[]> strip = () => store.MyPanel.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.GetComponent<InventoryItemController>()).Where(c => c != null).ToArray();
+            int count = store.MyPanel.childCount;
+            InventoryItemController[] tiles = strip();
             Assert.Equal(new[] { "id_RANDCOLOR" }.Concat(GameManager.instance.inventaire).Concat(new[] { "id_ROBOT" }), tiles.Select(t => t.AvatarID));
             Assert.True(tiles[0].Selected);
             tiles[1].OnItemSelectClicked();
-            Assert.Equal(tiles[1].AvatarID, GameManager.instance.avatarIdText);
+            tiles = strip();
+            Assert.Equal(count, store.MyPanel.childCount);
+            Assert.Equal(GameManager.instance.avatarIdText, tiles[1].AvatarID);
             Assert.True(tiles[1].Selected);
             Assert.False(tiles[0].Selected);
 
@@ -254,16 +261,17 @@ public class JobTests
             Assert.True(UIManager.instance.Canvas.transform.Find("BoutiquePopup(Clone)").GetComponent<Animator>().GetBool("open"));
 
             GameManager.instance.coins = 1200;
-            try
-            {
-                robot.OnOkButtonClicked();
-            }
-            catch (NullReferenceException)
-            {
-                // Reload reuses the strip's children by list index; see the note on the issue.
-            }
+            robot.OnOkButtonClicked();
             Assert.Contains("id_ROBOT", GameManager.instance.inventaire);
             Assert.Equal(200, PlayerPrefs.GetInt("coins"));
+            tiles = strip();
+            Assert.Equal(count, store.MyPanel.childCount);
+            Assert.Equal(new[] { "id_RANDCOLOR" }.Concat(GameManager.instance.inventaire), tiles.Select(t => t.AvatarID));
+            robot = tiles.Last();
+            Assert.False(robot.Purchasable);
+            robot.OnItemSelectClicked();
+            Assert.Equal("id_ROBOT", GameManager.instance.avatarIdText);
+            Assert.True(strip().Last().Selected);
         });
     }
 }
