@@ -168,9 +168,9 @@ public static class Scenes
         Go("PlayButton", menu, typeof(Image), typeof(Button), typeof(ButtonAnim));
         ui.currentAvatar = Go("CurrentAvatar", menu, typeof(AnimPlayer));
         ui.menuBackground = Go("MenuBackground", menu, typeof(Image));
-        ui.buttonNormal = ModeButton("ButtonNormal", menu);
-        ui.buttonHard = ModeButton("ButtonHard", menu);
-        ui.buttonInsane = ModeButton("ButtonInsane", menu);
+        ui.buttonNormal = ModeButton("ButtonNormal", menu, false);
+        ui.buttonHard = ModeButton("ButtonHard", menu, true);
+        ui.buttonInsane = ModeButton("ButtonInsane", menu, true);
         ui.mission = Go("Mission", menu, typeof(Animator));
         ui.missionChevronG = Go("ChevronG", ui.mission.transform);
         ui.missionChevronD = Go("ChevronD", ui.mission.transform);
@@ -339,12 +339,18 @@ public static class Scenes
         return popup;
     }
 
-    static GameObject ModeButton(string name, Transform parent)
+    /// <summary>
+    /// Normal mode is always open, so its button has no "Lock".
+    /// </summary>
+    static GameObject ModeButton(string name, Transform parent, bool lockable)
     {
         GameObject button = Off(Go(name, parent, typeof(Image), typeof(Button)));
         Add<Text>("Text", button.transform).text = name;
         Go("Barre", button.transform, typeof(Image));
-        Go("Lock", button.transform, typeof(Image));
+        if (lockable)
+        {
+            Go("Lock", button.transform, typeof(Image));
+        }
         return button;
     }
 
@@ -371,8 +377,8 @@ public static class Scenes
     }
 
     /// <summary>
-    /// Wires each public field still empty: a blank sprite or clip, or a child named after the
-    /// field holding the engine part it asks for (GameObject, Transform, Text, Image, Animator ...).
+    /// Wires each public field still empty: a blank sprite or clip named after the field, or a child
+    /// named after it holding the engine part it asks for (GameObject, Transform, Text, Image, Animator ...).
     /// The game's own components are wired by hand.
     /// </summary>
     static void Fill(Component component, Transform parent)
@@ -386,7 +392,7 @@ public static class Scenes
             }
             if (t == typeof(Sprite))
             {
-                f.SetValue(component, Blank);
+                f.SetValue(component, new Sprite { name = f.Name });
             }
             else if (t == typeof(AudioClip))
             {

@@ -209,6 +209,7 @@ public class JobTests
             Assert.False(ModeManager.instance.CanAccessMode(ModeManager.HARD_MODE));
             ModeManager.instance.OnModeButton(ModeManager.HARD_MODE);
             Assert.Equal(ModeManager.NORMAL_MODE, ModeManager.GetMode());
+            Assert.Equal("fondNormal", UIManager.instance.menuBackground.GetComponent<Image>().sprite.name);
 
             GameManager.instance.bestScore = 6400;
             GameManager.instance.SaveProgress();
@@ -220,7 +221,7 @@ public class JobTests
             Assert.All(CellManager.instance.cellsList.Where(c => c.owner != 0), c => Assert.NotNull(GameManager.instance.GetPlayerById(c.owner)));
             Assert.Equal(ModeManager.HARD_MODE, ModeManager.GetMode());
             Assert.DoesNotContain(before[1], GameManager.instance.GetPlayers());
-            Assert.Equal(UIManager.instance.fondHard, UIManager.instance.menuBackground.GetComponent<Image>().sprite);
+            Assert.Equal("fondHard", UIManager.instance.menuBackground.GetComponent<Image>().sprite.name);
             Assert.False(UIManager.instance.buttonHard.transform.Find("Lock").gameObject.activeSelf);
             Assert.True(UIManager.instance.buttonInsane.transform.Find("Lock").gameObject.activeSelf);
             Assert.False(ModeManager.instance.CanAccessMode(ModeManager.INSANE_MODE));
