@@ -68,6 +68,8 @@ public class AvatarPopUp : MonoBehaviour {
     public void Dismiss()
     {
         SoundManager.Instance.Play(PaperSoundsEnum.interface_closemenu);
+        // Disabled until the next Pop, so a second tap can't drop another id.
+        okButton.interactable = false;
         Vector3 middleBounce = middle.position;
         middleBounce.y -= 5;
         Sequence seq = DOTween.Sequence();

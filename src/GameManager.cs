@@ -123,7 +123,8 @@ public class GameManager : MonoBehaviour
     public int nbBotsWithSkinTarget = 1;
 
     /// <summary>
-    /// SpawnBots increments this and RemovePlayer decrements it, against nbBotsWithSkinTarget.
+    /// SpawnBots increments this for each bot given an avatar and RemovePlayer decrements it, against
+    /// nbBotsWithSkinTarget.
     /// </summary>
     public int nbBotsWithSkinCounter = 0;
 
@@ -719,7 +720,9 @@ public class GameManager : MonoBehaviour
                 if (rank < 5)
                 {
                     GameObject g = playersScoreSlot[rank];
-                    g.SetActive(true);
+                    // The main player's row stays hidden: UpdatePlayerScore shows the player's own
+                    // slot over it.
+                    g.SetActive(p.gameObject != CellManager.instance.mainPlayer);
                     if (p.avatar == string.Empty)
                     {
                         g.GetComponent<ScoreSlot>().SetColor(p.color);
@@ -806,7 +809,11 @@ public class GameManager : MonoBehaviour
                     randomAvatar = string.Empty;
                 }
                 bot.GetComponent<Player>().avatar = randomAvatar;
-                nbBotsWithSkinCounter++;
+                // Only a bot that wears an avatar counts, as RemovePlayer only gives those back.
+                if (randomAvatar != string.Empty)
+                {
+                    nbBotsWithSkinCounter++;
+                }
             }
 
 
@@ -940,9 +947,10 @@ public class GameManager : MonoBehaviour
                     if (timeString != previousPlayedDay)
                     {
                         // Both strings come from ToShortDateString in the current culture, and
-                        // Convert.ToDateTime parses with that same culture. A stored string that
-                        // no longer parses throws a FormatException here.
-                        DateTime lastPlayedDate = Convert.ToDateTime(previousPlayedDay);
+                        // TryParse reads with that same culture. A stored string that no longer
+                        // parses, say from another locale, counts as a gap.
+                        DateTime lastPlayedDate;
+                        DateTime.TryParse(previousPlayedDay, out lastPlayedDate);
                         // Playing on the day after the stored day extends the streak. A longer gap
                         // resets it to 0 and then adds 1. Playing 3 days later leaves DayPlayed at
                         // 1, and a second game on the same day leaves it unchanged.
@@ -1358,14 +1366,14 @@ public class GameManager : MonoBehaviour
     public IEnumerator ForceEndGame(int delay, int score, int kill)
     {
         yield return new WaitForSeconds(delay);
+        Destroy(popupVictoryInstance);
         
-        // This only acts if the round is still flagged to end and the player is alive. Diamond
-        // spawning is suppressed for this forced death.
+        // The popup goes in any case. The death is forced only if the round is still flagged to
+        // end and the player is alive. Diamond spawning is suppressed for this forced death.
         if (gameWillEnd == true && CellManager.instance.mainPlayer != null)
         {
             if (CellManager.instance.mainPlayer.GetComponent<Player>().died == false)
             {
-                Destroy(popupVictoryInstance);
                 CellManager.instance.mainPlayer.GetComponent<Player>().shouldSpawnDiamond = false;
                 CellManager.instance.mainPlayer.GetComponent<Player>().ProceedToDeath(true, true);
             }

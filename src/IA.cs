@@ -83,10 +83,10 @@ public class IA : MonoBehaviour
         {
             Cell next = ChooseDirection(destination);
 
-            // The order matters: the trail and wall check runs first, then the friends check can
-            // change the direction again.
+            // The order matters: the trail and wall check runs first, then the friends check looks
+            // at the cell that direction now leads to, and can change the direction again.
             CheckForScuicide(next);
-            CheckForFriends(next);
+            CheckForFriends(CellManager.GetInstance().GetNextCell(player.currentDirection, currentCellId));
         }
         else
         {

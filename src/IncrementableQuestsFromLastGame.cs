@@ -79,7 +79,7 @@ public class QuestDieOnWallXTimes : Quest
 
 	public override void OnQuestActivate()
 	{
-		QuestManager.instance.SetPersistantCounter ("DayPlayed", 0);
+		QuestManager.instance.SetPersistantCounter ("wall_death", 0);
 	}
 }
 
@@ -126,20 +126,24 @@ public class QuestDieWithAvatar : Quest
 public class QuestDieWithAvatarXTime : Quest
 {
     public List<string> avatars = new List<string>();
+    int countedGame = -1;
 
     public QuestDieWithAvatarXTime() : base() { }
 
     public override void SetKeysToUse()
     {
         keysToUse.Add("AvatarUsed");
+        keysToUse.Add("copKilled");
     }
 
     public override int GetRealCurrentState()
     {
 
         var o = QuestManager.instance.GetData("AvatarUsed");
-        if (o is string && avatars.Contains(o as string))
+        // Each game ended with a listed avatar counts once, however often the state is read.
+        if (o is string && avatars.Contains(o as string) && countedGame != GameManager.instance.nbParties)
         {
+            countedGame = GameManager.instance.nbParties;
             QuestManager.instance.IncrementPersistantCounter("copKilled", 1);
         }
         int a = QuestManager.instance.GetPersistantCounter("copKilled");

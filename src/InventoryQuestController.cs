@@ -3,8 +3,8 @@ using UnityEngine.UI;
 using DG.Tweening;
 
 /// <summary>
-/// A list of avatars earned through quests, ownership or random colour. Child tiles are reused by
-/// display order.
+/// A list of avatars earned through quests, ownership or random colour. Each Reload lays out its
+/// tiles afresh.
 /// </summary>
 public class InventoryQuestController : MonoBehaviour
 {
@@ -28,6 +28,9 @@ public class InventoryQuestController : MonoBehaviour
     public void Reload()
     {
              int idx = 0;
+        // The previous tiles go, so each shown avatar gets a new tile with its own id and sprite.
+        Clear();
+        InventoryContainer.DetachChildren();
         foreach (AvatarStruct avatar in AvatarController.instance.avatarList)
         {
             GameObject go = null;
@@ -74,8 +77,8 @@ public class InventoryQuestController : MonoBehaviour
                 InventoryQuestItemController controller = go.GetComponent<InventoryQuestItemController>();
                 controller.Purchasable = !purchasable;
 
-                // Selection is only updated for owned avatars. Tiles for unowned avatars keep
-                // their previous Selected value.
+                // Selection is only updated for owned avatars. Tiles for unowned avatars stay
+                // unselected.
                 if (purchasable)
                 {
                     bool cond1 = GameManager.instance.avatarIdText == null || GameManager.instance.avatarIdText.Length == 0;

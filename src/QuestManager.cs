@@ -292,6 +292,8 @@ public class QuestManager : MonoBehaviour {
         {
             if (GameManager.instance.isOnChallenge && !q.keysToUse.Contains("challenges_unlocked"))
             {
+                // A skipped quest still takes its index, so the popup shows the right one.
+                i++;
                 continue;
             }
 

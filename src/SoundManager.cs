@@ -41,7 +41,7 @@ public class SoundManager : MonoBehaviour
         }
         set
         {
-            // Rebuilds the pool list at the new size.
+            // Rebuilds the pool at the new size.
             m_nbMaxAudioSources = value;
             InitAudioSources();
         }
@@ -92,10 +92,17 @@ public class SoundManager : MonoBehaviour
 
     void InitAudioSources()
     {
+        // A resize replaces the old sources, and the new ones follow the sound setting.
+        foreach (AudioSource old in m_sources)
+        {
+            Destroy(old);
+        }
         m_sources.Clear();
+        m_indexNextSource = 0;
         for (int i = 0; i < m_nbMaxAudioSources; ++i)
         {
             AudioSource source = gameObject.AddComponent<AudioSource>();
+            source.mute = !m_soundEnabled;
             m_sources.Add(source);
         }
     }
@@ -157,8 +164,6 @@ public class SoundManager : MonoBehaviour
 
         if (source != null)
         {
-            source.clip = clip;
-
             if (parameters == null)
             {
                 parameters = defaultParameters;
@@ -174,8 +179,10 @@ public class SoundManager : MonoBehaviour
                 }
             }
 
-            // Every Play sets loop, volume and pitch, so settings from an earlier clip on a reused
-            // source don't carry over.
+            // The clip is set only once the sound will play, so a skipped unique sound leaves the
+            // reused source's sound alone. Every Play sets loop, volume and pitch, so settings from
+            // an earlier clip on a reused source don't carry over.
+            source.clip = clip;
             source.loop = parameters.loop;
             source.volume = parameters.volume;
             source.pitch = parameters.pitch;

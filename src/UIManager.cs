@@ -137,7 +137,7 @@ public class UIManager : MonoBehaviour {
 
 	public void ShowCoinMenu()
 	{
-		coinMenu.SetActive(false);
+		coinMenu.SetActive(true);
 	}
 
 	public void HideCoinMenu()
@@ -502,7 +502,10 @@ public class UIManager : MonoBehaviour {
 
 		multiplierPopup.SetActive (true);
 		multiplierPopup.GetComponent<Animator> ().SetTrigger ("Open");
-		StartCoroutine (AutoHideMultiplierPopup ());
+		// A newer popup restarts the timer, so an earlier one can't close it early. A coroutine
+		// started by name has to be stopped by the same name.
+		StopCoroutine ("AutoHideMultiplierPopup");
+		StartCoroutine ("AutoHideMultiplierPopup");
 	}
 
 	public void ForceHideMultiplierPopup()

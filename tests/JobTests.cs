@@ -42,6 +42,7 @@ public class JobTests
                 Assert.Equal("Bob", GameObject.Find("Nickname").GetComponent<InputField>().text);
                 Assert.Equal("10.00%", UIManager.instance.highScoreText.text);
                 Assert.Equal("1 500 ", UIManager.instance.NbCoinsTxt.text);
+            Assert.True(UIManager.instance.coinMenu.activeSelf);
                 Assert.Equal("id_DUCK_Inventory(Clone)", UIManager.instance.currentAvatar.transform.GetChild(UIManager.instance.currentAvatar.transform.childCount - 1).name);
                 Assert.Equal(0.1f, UIManager.instance.buttonNormal.transform.Find("Barre").GetComponent<RectTransform>().anchorMax.x, 3);
             }, -1, false);
@@ -116,6 +117,27 @@ public class JobTests
             World.Wait(6);
             Assert.Empty(GameManager.instance.GetPlayers());
         });
+
+        // A bot drawn without an avatar leaves the skin for a later bot.
+        World.Run(() =>
+        {
+            GameManager game = GameManager.instance;
+            game.nbBot = 1;
+            Player bot = null;
+            for (int i = 0; i < 200 && (bot == null || bot.avatar != string.Empty); i++)
+            {
+                if (bot)
+                {
+                    bot.Die(true, true);
+                    World.Frame();
+                }
+                game.SpawnBots(1);
+                World.Frame();
+                bot = game.GetPlayers()[0];
+            }
+            Assert.Equal(string.Empty, bot.avatar);
+            Assert.Equal(0, game.nbBotsWithSkinCounter);
+        }, 0);
     }
 
     [Fact]

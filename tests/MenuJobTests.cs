@@ -22,17 +22,25 @@ public class MenuJobTests
         World.Run(() =>
         {
             GameManager.instance.inventaire.Add("id_CAR");
+            GameManager.instance.inventaire.Add("id_SNOWMAN");
             UIManager.instance.ShowInventoryPopup();
             World.Frame();
             InventoryQuestController inventory = InventoryQuestController.instance;
-            InventoryQuestItemController[] tiles = inventory.InventoryContainer.Cast<Transform>().Select(t => t.GetComponent<InventoryQuestItemController>()).ToArray();
-            Assert.Equal(new[] { "id_RANDCOLOR", "id_CAR", "id_DUCK", "id_CUPCAKE", "id_PASTEQUE", "id_MAKI", "id_PEGASUS_25", "id_PEGASUS_50", "id_PEGASUS_100" }, tiles.Select(t => t.AvatarID));
+            System.Func<InventoryQuestItemController[]> list = () => inventory.InventoryContainer.Cast<Transform>().Select(t => t.GetComponent<InventoryQuestItemController>()).ToArray();
+            InventoryQuestItemController[] tiles = list();
+            string[] shown = { "id_RANDCOLOR", "id_CAR", "id_DUCK", "id_CUPCAKE", "id_PASTEQUE", "id_MAKI", "id_PEGASUS_25", "id_PEGASUS_50", "id_PEGASUS_100" };
+            Assert.Equal(shown.Concat(new[] { "id_SNOWMAN" }), tiles.Select(t => t.AvatarID));
             Assert.True(tiles[0].Selected);
             Assert.False(tiles[1].Purchasable);
             Assert.True(tiles[2].Purchasable || GameManager.instance.inventaire.Contains("id_DUCK"));
 
+            // The robot unlocks by score and comes before the snowman, so the tiles after it shift.
+            GameManager.instance.bestScore = 640;
             tiles[1].OnItemSelectClicked();
+            tiles = list();
             Assert.Equal("id_CAR", GameManager.instance.avatarIdText);
+            Assert.Equal(shown.Concat(new[] { "id_ROBOT", "id_SNOWMAN" }), tiles.Select(t => t.AvatarID));
+            Assert.Equal("id_ROBOT_Inventory(Clone)", tiles[9].transform.Find("Avatar").GetChild(0).name);
             Assert.True(tiles[1].Selected);
             Assert.False(tiles[0].Selected);
 
@@ -162,7 +170,14 @@ public class MenuJobTests
             Assert.Equal(5, Dalmevan.UIRater.instance.starContainer.transform.childCount);
             Assert.True(Dalmevan.UIRater.instance.greyScale.activeSelf);
 
+            // Closed and shown again: the new stars replace the old ones and are the ones lit.
+            Dalmevan.UIRater.instance.Close();
+            Dalmevan.Rater.instance.Show();
+            World.Frame();
+            Transform stars = Dalmevan.UIRater.instance.starContainer.transform;
+            Assert.Equal(5, stars.childCount);
             Dalmevan.Rater.instance.SelectStar(5);
+            Assert.All(stars.Cast<Transform>(), t => Assert.Equal("starOn", t.GetComponent<Image>().sprite.name));
             Assert.True(Dalmevan.UIRater.instance.rateButton.activeSelf);
             Dalmevan.Rater.instance.OpenRatingPage();
             Assert.Contains("market://details?id=com.example.game", World.Log);
@@ -204,6 +219,18 @@ public class MenuJobTests
             Assert.Equal("interface_openmenu", source.clip.name);
             sounds.Stop(PaperSoundsEnum.interface_openmenu);
             Assert.False(source.isPlaying);
+
+            // All four sources busy: a unique sound already playing is skipped and leaves the
+            // reused source's sound playing.
+            sounds.Play(PaperSoundsEnum.interface_openmenu);
+            sounds.Play(PaperSoundsEnum.interface_closemenu);
+            sounds.Play(PaperSoundsEnum.interface_buy_stuff);
+            sounds.Play(PaperSoundsEnum.interface_barfill);
+            sounds.Stop(PaperSoundsEnum.interface_openmenu);
+            sounds.Play(PaperSoundsEnum.interface_endgame);
+            sounds.Play(PaperSoundsEnum.interface_closemenu, new SoundManager.Parameters { unique = true });
+            Assert.Equal("interface_endgame", source.clip.name);
+            Assert.True(source.isPlaying);
 
             AudioSource music = MusicManager.instance.GetComponent<AudioSource>();
             Assert.Equal("menuMusic", music.clip.name);
@@ -266,6 +293,7 @@ public class MenuJobTests
                 GameManager.instance.UpdateKill(i);
             }
             Assert.Equal(1, PlayerPrefs.GetInt("Quest_challenges_unlocked"));
+            Assert.Equal("Complete 1 challenges", Popup("QuestValidPopup").GetComponent<QuestValidPopup>().description.text);
             Assert.Equal(0, PlayerPrefs.GetInt("Quest_kills"));
             Assert.Contains("Challenge unlocked", World.Log);
             World.Wait(1.1f);

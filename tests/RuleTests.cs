@@ -115,7 +115,8 @@ public class RuleTests
         {
             Player p = World.Play();
             Player bot = Bot();
-            int h = CellManager.instance.ConvertIDToCellCoord(p.currentCellId).x < 40 ? CellManager.RIGHT : CellManager.LEFT;
+            CellCoord c0 = CellManager.instance.ConvertIDToCellCoord(p.currentCellId);
+            int h = c0.x < 40 ? CellManager.RIGHT : CellManager.LEFT;
             World.Walk(h, h);
             Cell trail = CellManager.instance.GetCell(p.tailGoList[0].GetComponent<Trail>().currentCellId);
             Cell start = Offset(trail.id, 0, CellManager.instance.ConvertIDToCellCoord(trail.id).y < 40 ? 3 : -3);
@@ -134,6 +135,26 @@ public class RuleTests
             ia.BotChooseDir();
             Assert.Equal(toward, bot.currentDirection);
             Assert.NotEqual(-1, planned);
+
+            // A new brain, far from the human, heading into its own trail: the bot turns to a free
+            // cell and the friends check, seeing that cell, keeps the plan cleared.
+            UnityEngine.Object.Destroy(ia);
+            ia = bot.gameObject.AddComponent<IA>();
+            World.Frame();
+            Cell from = CellManager.instance.GetCell((c0.x < 40 ? 70 : 10) + (c0.y < 40 ? 70 : 10) * 80);
+            Cell own = Offset(from.id, 1, 0);
+            bot.currentCellId = from.id;
+            bot.transform.position = new Vector3(from.position.x, from.position.y, 0);
+            Reset(bot);
+            Own(bot, Offset(from.id, 4, 0));
+            GameObject piece = SimplePool.Spawn(GameManager.instance.trailPrefab, own.position, Quaternion.identity);
+            piece.GetComponent<Trail>().Lay(own.id, CellManager.RIGHT);
+            own.playerId = bot.playerId;
+            bot.tailGoList.Add(piece);
+            bot.currentDirection = CellManager.RIGHT;
+            ia.BotChooseDir();
+            Assert.NotEqual(CellManager.RIGHT, bot.currentDirection);
+            Assert.Null(typeof(IA).GetField("botObjectiveEndCell", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ia));
         }, 0);
     }
 
@@ -163,6 +184,20 @@ public class RuleTests
             coin.Activate();
             Assert.Equal(0, (int)quests.GetData("EarnedCoins"));
 
+            // Activating the wall quest leaves the day streak alone.
+            PlayerPrefs.SetInt("Quest_DayPlayed", 2);
+            Current<QuestDieOnWallXTimes>().Activate();
+            Assert.Equal(2, quests.GetPersistantCounter("DayPlayed"));
+
+            // Each round ended with a listed avatar counts once, however often the state is read.
+            Quest rounds = Current<QuestDieWithAvatarXTime>();
+            GameManager.instance.avatarIdText = "id_CAR";
+            GameManager.instance.GameEndInterstitial(0, 0);
+            quests.UpdateQuestSlots();
+            Assert.Equal(1, rounds.GetCurrentState());
+            GameManager.instance.GameEndInterstitial(0, 0);
+            Assert.Equal(2, rounds.GetCurrentState());
+
             Quest kills = Current<QuestKillXPlayer>();
             quests.IncrementPersistantCounter("kills", 10);
             Assert.True(kills.isAlreadyValidated());
@@ -176,7 +211,7 @@ public class RuleTests
     }
 
     [Fact]
-    public void DayStreak_GrowsOnTheNextDay_StaysOnTheSameDay_RestartsAfterAGap()
+    public void DayStreak_GrowsOnTheNextDay_StaysOnTheSameDay_RestartsAfterAGapOrAnUnreadableDate()
     {
         World.Run(() =>
         {
@@ -190,6 +225,12 @@ public class RuleTests
             GameManager.instance.GameEnd(0, 0);
             Assert.Equal(1, PlayerPrefs.GetInt("Quest_DayPlayed"));
             Assert.Equal(DateTime.Now.ToShortDateString(), PlayerPrefs.GetString("LastDayPlayed"));
+
+            // A date saved under another locale: the round still ends, and the streak restarts.
+            PlayerPrefs.SetString("LastDayPlayed", "31/12/2025");
+            GameManager.instance.GameEnd(0, 0);
+            Assert.Equal(1, PlayerPrefs.GetInt("Quest_DayPlayed"));
+            Assert.True(GameOver.instance.gameOver.activeSelf);
         });
     }
 

@@ -49,6 +49,13 @@ namespace Dalmevan {
 			float globalOffset = - (4 * starWidth) / 2;
 			float yPos = starHeight / 4;
 
+			// A second Show replaces the stars of the first, so the list holds only the visible five.
+			foreach (Star old in stars)
+			{
+				Destroy(old.gameObject);
+			}
+			stars.Clear();
+
 			for (int i = 0; i < 5; i++)
 			{
 				float pos = globalOffset + i * starWidth;
