@@ -41,7 +41,7 @@ public class SoundManager : MonoBehaviour
         }
         set
         {
-            // Rebuilds the pool at the new size.
+            // Rebuilds the pool list at the new size.
             m_nbMaxAudioSources = value;
             InitAudioSources();
         }

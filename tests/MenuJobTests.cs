@@ -274,6 +274,8 @@ public class MenuJobTests
     [Fact]
     public void Challenges_APopupStartsOne_CompletionCountsForQuests_FailureReturnsToTheMenu()
     {
+        // A saved slot puts another quest before the challenge quest.
+        World.BeforeStart = () => PlayerPrefs.SetInt("Saved_currentQuest_0", 1);
         World.Run(() =>
         {
             UIManager.instance.ShowChallengePopup();

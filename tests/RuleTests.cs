@@ -109,7 +109,7 @@ public class RuleTests
     }
 
     [Fact]
-    public void Bots_HuntTheHumansTrailOnceTheyHoldMoreThanTenCells()
+    public void Bots_HuntTheHumansTrailOnceTheyHoldMoreThanTenCells_AndKeepATurnAwayFromTheirOwnTrail()
     {
         World.Run(() =>
         {
