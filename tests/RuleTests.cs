@@ -45,6 +45,14 @@ public class RuleTests
         p.ownedCells.Clear();
     }
 
+    static void LayTrail(Player owner, Cell cell, int dir)
+    {
+        GameObject piece = SimplePool.Spawn(GameManager.instance.trailPrefab, cell.position, Quaternion.identity);
+        piece.GetComponent<Trail>().Lay(cell.id, dir);
+        cell.playerId = owner.playerId;
+        owner.tailGoList.Add(piece);
+    }
+
     static Quest Current<T>()
     {
         return Enumerable.Range(0, 25).Select(i => QuestManager.instance.GetQuest(i)).First(q => q is T);
@@ -86,10 +94,7 @@ public class RuleTests
             CellCoord c = CellManager.instance.ConvertIDToCellCoord(p.currentCellId);
             int h = c.x < 40 ? CellManager.RIGHT : CellManager.LEFT;
             Cell cut = Offset(p.currentCellId, h == CellManager.RIGHT ? 3 : -3, 0);
-            GameObject piece = SimplePool.Spawn(GameManager.instance.trailPrefab, cut.position, Quaternion.identity);
-            piece.GetComponent<Trail>().Lay(cut.id, CellManager.TOP);
-            cut.playerId = bot.playerId;
-            bot.tailGoList.Add(piece);
+            LayTrail(bot, cut, CellManager.TOP);
 
             World.Walk(h, h, h);
             Assert.False(bot);
@@ -147,10 +152,7 @@ public class RuleTests
             bot.transform.position = new Vector3(from.position.x, from.position.y, 0);
             Reset(bot);
             Own(bot, Offset(from.id, 4, 0));
-            GameObject piece = SimplePool.Spawn(GameManager.instance.trailPrefab, own.position, Quaternion.identity);
-            piece.GetComponent<Trail>().Lay(own.id, CellManager.RIGHT);
-            own.playerId = bot.playerId;
-            bot.tailGoList.Add(piece);
+            LayTrail(bot, own, CellManager.RIGHT);
             bot.currentDirection = CellManager.RIGHT;
             ia.BotChooseDir();
             Assert.NotEqual(CellManager.RIGHT, bot.currentDirection);
