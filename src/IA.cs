@@ -85,7 +85,7 @@ public class IA : MonoBehaviour
 
             // The order matters: the trail and wall check runs first, then the friends check looks
             // at the cell that direction now leads to, and can change the direction again.
-            CheckForScuicide(next);
+            CheckForSuicide(next);
             CheckForFriends(CellManager.GetInstance().GetNextCell(player.currentDirection, currentCellId));
         }
         else
@@ -126,29 +126,29 @@ public class IA : MonoBehaviour
 
     int DirToPlayer()
     {
-        GameObject mA = CellManager.instance.mainPlayer;
+        GameObject mainPlayer = CellManager.instance.mainPlayer;
         // Returns -1 without a main player. Otherwise it picks at random between the horizontal
         // and vertical direction that points toward it.
         int direction = -1;
         List<int> dir = new List<int>();
-        if (mA != null)
+        if (mainPlayer != null)
         {
-            if (mA.transform.position.x >= transform.position.x)
+            if (mainPlayer.transform.position.x >= transform.position.x)
             {
-                dir.Add(1);
+                dir.Add(CellManager.RIGHT);
             }
             else
             {
-                dir.Add(3);
+                dir.Add(CellManager.LEFT);
             }
 
-            if (mA.transform.position.y >= transform.position.y)
+            if (mainPlayer.transform.position.y >= transform.position.y)
             {
-                dir.Add(0);
+                dir.Add(CellManager.TOP);
             }
             else
             {
-                dir.Add(2);
+                dir.Add(CellManager.DOWN);
             }
 
             direction = dir[Random.Range(0, dir.Count)];
@@ -166,13 +166,13 @@ public class IA : MonoBehaviour
         {
             if (c.owner == playerId && c.captured == true)
             {
-                int[] dirOrder = new int[] { 0, 3, 1, 2 };
+                int[] dirOrder = new int[] { CellManager.TOP, CellManager.LEFT, CellManager.RIGHT, CellManager.DOWN };
 
                 bool freeNeighbour = false;
                 foreach (int i in dirOrder)
                 {
-                    Cell neighbore = CellManager.instance.GetNextCell(i, c.id);
-                    if (neighbore != null && neighbore.captured == false)
+                    Cell neighbour = CellManager.instance.GetNextCell(i, c.id);
+                    if (neighbour != null && neighbour.captured == false)
                     {
                         freeNeighbour = true;
                         break;
@@ -196,27 +196,27 @@ public class IA : MonoBehaviour
         int distance = Random.Range(3, 11);
 
         int dirPlayer  = DirToPlayer();
-        List<int> dirTowTargetPlayer = new List<int>();
-        int[] directionOrder = new int[] { 0, 1, 2, 3 };
+        List<int> dirsTowardPlayer = new List<int>();
+        int[] directionOrder = new int[] { CellManager.TOP, CellManager.RIGHT, CellManager.DOWN, CellManager.LEFT };
 
         Cell testForPlayerDir = CellManager.instance.GetNextCell(dirPlayer, botObjectiveStartCell.id);
 
         if (testForPlayerDir != null && testForPlayerDir.owner != playerId)
         {
-            dirTowTargetPlayer.Add(dirPlayer);
+            dirsTowardPlayer.Add(dirPlayer);
         }
 
         int dir = 0;
-        if (dirTowTargetPlayer.Count > 0)
+        if (dirsTowardPlayer.Count > 0)
         {
-            dir = dirTowTargetPlayer[Random.Range(0, dirTowTargetPlayer.Count)];
+            dir = dirsTowardPlayer[Random.Range(0, dirsTowardPlayer.Count)];
         }
         else
         {
             dir = directionOrder[Random.Range(0, directionOrder.Length)];
         }
 
-        if (dir == 0 || dir == 2)
+        if (dir == CellManager.TOP || dir == CellManager.DOWN)
         {
             player.favoriteDirection = "horizontal";
         }
@@ -255,13 +255,13 @@ public class IA : MonoBehaviour
         {
             if (c.owner == playerId && c.captured == true)
             {
-                int[] dirOrder = new int[] { 0, 3, 1, 2 };
+                int[] dirOrder = new int[] { CellManager.TOP, CellManager.LEFT, CellManager.RIGHT, CellManager.DOWN };
 
                 bool freeNeighbour = false;
                 foreach (int i in dirOrder)
                 {
-                    Cell neighbore = CellManager.instance.GetNextCell(i, c.id);
-                    if(neighbore != null && neighbore.captured == false)
+                    Cell neighbour = CellManager.instance.GetNextCell(i, c.id);
+                    if(neighbour != null && neighbour.captured == false)
                     {
                         freeNeighbour = true;
                         break;
@@ -363,8 +363,6 @@ public class IA : MonoBehaviour
     {
         Cell cellToReach = null;
 
-        bool destinationFound = false;
-
         float minDist = Mathf.Infinity;
         int aggr = player.aggressivity;
 
@@ -385,13 +383,13 @@ public class IA : MonoBehaviour
 
                 Trail trailComp = tail.GetComponent<Trail>();
                 CellCoord cellToReachCoord = CellManager.instance.ConvertIDToCellCoord(trailComp.currentCellId);
-                CellCoord father = CellManager.instance.ConvertIDToCellCoord(player.currentCellId);
+                CellCoord botCoord = CellManager.instance.ConvertIDToCellCoord(player.currentCellId);
 
                 // Euclidean distance in cell coordinates compared with aggressivity as a radius,
                 // so an offset of (3, 4) is 5 cells.
                 float distance = Mathf.Sqrt((
-                        Mathf.Pow(cellToReachCoord.x - father.x, 2)) +
-                        Mathf.Pow(cellToReachCoord.y - father.y, 2));
+                        Mathf.Pow(cellToReachCoord.x - botCoord.x, 2)) +
+                        Mathf.Pow(cellToReachCoord.y - botCoord.y, 2));
 
                 // The strict less-than keeps the first of several equally near trail cells.
                 if (distance <= aggr && distance < minDist)
@@ -415,8 +413,6 @@ public class IA : MonoBehaviour
                             botObjectiveEndCell = cellToReach;
                         }
                     }
-
-                    destinationFound = true;
                 }
             }
         }
@@ -431,13 +427,13 @@ public class IA : MonoBehaviour
         {
             if (c.owner == playerId && c.captured == true)
             {
-                int[] dirOrder = new int[] { 0, 3, 1, 2 };
+                int[] dirOrder = new int[] { CellManager.TOP, CellManager.LEFT, CellManager.RIGHT, CellManager.DOWN };
 
                 bool freeNeighbour = false;
                 foreach (int i in dirOrder)
                 {
-                    Cell neighbore = CellManager.instance.GetNextCell(i, c.id);
-                    if (neighbore != null && neighbore.captured == false)
+                    Cell neighbour = CellManager.instance.GetNextCell(i, c.id);
+                    if (neighbour != null && neighbour.captured == false)
                     {
                         freeNeighbour = true;
                         break;
@@ -464,19 +460,18 @@ public class IA : MonoBehaviour
     {
         Vector2 endPos = toReach.position;
 
-        // 0 = haut, 1 = droite, 2 = bas, 3 = gauche
-        int xDir = 3;
+        int xDir = CellManager.LEFT;
         // Defaults are left and down, replaced when the target lies right or above. With equal x
         // the horizontal choice falls back to the vertical one.
-        int yDir = 2;
+        int yDir = CellManager.DOWN;
 
         if (endPos.x > transform.position.x)
         {
-            xDir = 1;
+            xDir = CellManager.RIGHT;
         }
         if (endPos.y > transform.position.y)
         {
-            yDir = 0;
+            yDir = CellManager.TOP;
         }
         if (endPos.x == transform.position.x)
         {
@@ -506,25 +501,25 @@ public class IA : MonoBehaviour
         int oldDir = player.currentDirection;
         player.currentDirection = nextDirection;
         // A direct 180-degree turn is swapped for the perpendicular direction toward the target.
-        if (oldDir == 3 && player.currentDirection == 1)
+        if (oldDir == CellManager.LEFT && player.currentDirection == CellManager.RIGHT)
         {
             player.currentDirection = yDir;
         }
         else
         {
-            if (oldDir == 1 && player.currentDirection == 3)
+            if (oldDir == CellManager.RIGHT && player.currentDirection == CellManager.LEFT)
             {
                 player.currentDirection = yDir;
             }
             else
             {
-                if (oldDir == 0 && player.currentDirection == 2)
+                if (oldDir == CellManager.TOP && player.currentDirection == CellManager.DOWN)
                 {
                     player.currentDirection = xDir;
                 }
                 else
                 {
-                    if (oldDir == 2 && player.currentDirection == 0)
+                    if (oldDir == CellManager.DOWN && player.currentDirection == CellManager.TOP)
                     {
                         player.currentDirection = xDir;
                     }
@@ -535,7 +530,7 @@ public class IA : MonoBehaviour
         return (CellManager.GetInstance().GetNextCell(player.currentDirection, currentCellId));
     }
 
-    void CheckForScuicide(Cell next)
+    void CheckForSuicide(Cell next)
     {
         List<int> tailIds = new List<int>();
         for (int i = 0; i < player.tailGoList.Count; i++)
@@ -572,12 +567,12 @@ public class IA : MonoBehaviour
     {
         if (next != null)
         {
-            GameObject mA = CellManager.instance.mainPlayer;
-            if (mA != null)
+            GameObject mainPlayer = CellManager.instance.mainPlayer;
+            if (mainPlayer != null)
             {
                 if (player != null)
                 {
-                    Vector3 playerPos = mA.transform.position;
+                    Vector3 playerPos = mainPlayer.transform.position;
 
                     // Applies only farther than 15 units from the main player, when the next cell
                     // carries a positive playerId that is neither its captured owner nor the main
@@ -586,7 +581,7 @@ public class IA : MonoBehaviour
                     {
                         if (!(next.captured == true && next.owner == next.playerId))
                         {
-                            if (next.playerId != mA.GetComponent<Player>().playerId)
+                            if (next.playerId != mainPlayer.GetComponent<Player>().playerId)
                             {
                                 int randomIteration = 0;
                                 do
