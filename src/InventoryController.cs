@@ -87,7 +87,7 @@ public class InventoryController : MonoBehaviour
 
         // Manage unlock by score avatars
 
-        List<string> unlockedAvatars = new List<string>();
+        List<string> deferredAvatars = new List<string>();
 
         foreach (AvatarStruct avatar in AvatarController.instance.avatarList)
         {
@@ -96,7 +96,7 @@ public class InventoryController : MonoBehaviour
             if ((avatar.unlockableByScore) && !combinedInventory.Contains(avatar.idText))
             {
                 // Avatar isn't in play : put it at the end of the queue
-                unlockedAvatars.Add(avatar.idText);
+                deferredAvatars.Add(avatar.idText);
             }
             else if (PlayerPrefs.GetInt("allpacks", 0) == 1 && !combinedInventory.Contains(avatar.idText))
             {
@@ -107,7 +107,7 @@ public class InventoryController : MonoBehaviour
 
         // Counts avatars that are neither in the inventory nor deferred. For example, 20 avatars
         // with 8 in inventory and 3 deferred gives 9.
-        locked = AvatarController.instance.avatarList.Count - combinedInventory.Count - unlockedAvatars.Count;
+        locked = AvatarController.instance.avatarList.Count - combinedInventory.Count - deferredAvatars.Count;
 
         if (locked > 0)
         {
@@ -116,7 +116,7 @@ public class InventoryController : MonoBehaviour
             combinedInventory.Add("LOCKED_AVATAR");
         }
 
-        combinedInventory.AddRange(unlockedAvatars);
+        combinedInventory.AddRange(deferredAvatars);
 
         // Instanciate panel items
         for (int i = 0; i < combinedInventory.Count; i++)
@@ -124,8 +124,7 @@ public class InventoryController : MonoBehaviour
             var item = combinedInventory[i];
             if (item == "LOCKED_AVATAR")
             {
-                GameObject lockedItem = null;
-                lockedItem = Instantiate(NextUnlockPrefab, Vector3.zero, Quaternion.identity, MyPanel.transform);
+                GameObject lockedItem = Instantiate(NextUnlockPrefab, Vector3.zero, Quaternion.identity, MyPanel.transform);
 
                 Vector2 lockedItemPosition = PositionForItem(currentItem);
                 lockedItem.GetComponent<RectTransform>().anchoredPosition = lockedItemPosition;
@@ -147,21 +146,20 @@ public class InventoryController : MonoBehaviour
                 Vector2 newPosition = PositionForItem(currentItem);
                 rt.anchoredPosition = newPosition;
 
-                // True means owned. The tile's Purchasable flag is the inverse and shows the
-                // price.
-                bool purchasable = AvatarController.instance.PlayerHasAvatar(item);
+                // The tile's Purchasable flag is the inverse of owned and shows the price.
+                bool owned = AvatarController.instance.PlayerHasAvatar(item);
 
                 if (PlayerPrefs.GetInt("allpacks", 0) == 1)
-                    purchasable = true;
+                    owned = true;
 
                 // An empty or null avatarIdText means the random-colour avatar is active. This
                 // matches what OnItemSelectClicked stores.
-                bool cond1 = GameManager.instance.avatarIdText == null || GameManager.instance.avatarIdText.Length == 0;
-                bool cond2 = item == GameManager.instance.avatarIdText;
+                bool randomColorActive = GameManager.instance.avatarIdText == null || GameManager.instance.avatarIdText.Length == 0;
+                bool isSelected = item == GameManager.instance.avatarIdText;
 
-                if (item == "id_RANDCOLOR" && cond1)
+                if (item == "id_RANDCOLOR" && randomColorActive)
                 {
-                    cond2 = true;    
+                    isSelected = true;    
                 }
 
                 bool isEvent = AvatarController.instance.GetIsEventSpecial(item);
@@ -174,21 +172,21 @@ public class InventoryController : MonoBehaviour
 
                 // Only owned or score-unlockable avatars take a slot. Any others are hidden and
                 // may add a locked tile at the end.
-                if (purchasable || unlockableByScore)
+                if (owned || unlockableByScore)
                 {
                     currentItem++;
 
                     var controller = go.GetComponent<InventoryItemController>();
-                    controller.Purchasable = !purchasable;
-                    controller.Selected = cond2;
+                    controller.Purchasable = !owned;
+                    controller.Selected = isSelected;
                     // BannerVisible is set after Purchasable because the Purchasable setter
                     // overwrites it.
-                    controller.BannerVisible = isEvent && !purchasable;
+                    controller.BannerVisible = isEvent && !owned;
                     controller.IsUnlockableByScore = unlockableByScore;
                     controller.IsLocked = unlockableByScore && !isUnlocked;
 					controller.UnlockScore = AvatarController.instance.GetUnlockScore(item);
 
-                    if (cond2)
+                    if (isSelected)
                     {
                         // currentItem has already been incremented, so subtracting one gives this
                         // tile's rank.
@@ -212,8 +210,7 @@ public class InventoryController : MonoBehaviour
         {
             for (int i = 0; i < locked; i++)
             {
-                GameObject lockedItem = null;
-                lockedItem = Instantiate(LockedItemPrefab, Vector3.zero, Quaternion.identity, MyPanel.transform);
+                GameObject lockedItem = Instantiate(LockedItemPrefab, Vector3.zero, Quaternion.identity, MyPanel.transform);
 
                 Vector2 lockedItemPosition = PositionForItem(currentItem);
                 lockedItem.GetComponent<RectTransform>().anchoredPosition = lockedItemPosition;

@@ -36,24 +36,24 @@ public class InventoryQuestController : MonoBehaviour
             GameObject go = null;
             string avatarID = avatar.idText;
 
-            bool purchasable = AvatarController.instance.PlayerHasAvatar(avatarID);
+            bool owned = AvatarController.instance.PlayerHasAvatar(avatarID);
             var unlockable = AvatarController.instance.GetIsUnlockableByScore(avatarID);
             var unlocked = AvatarController.instance.IsUnlockedAvatar(avatarID);
             // A score-unlockable avatar that is still locked counts as not owned, even if
             // PlayerHasAvatar is true.
             if (unlockable && !unlocked)
             {
-                purchasable = false;
+                owned = false;
 
             }
 
             if (PlayerPrefs.GetInt("allpacks", 0) == 1)
-                purchasable = true;
+                owned = true;
             
             GameObject quest = QuestManager.instance.GetQuestFromAvatarId(avatarID);
             // Avatars with no quest are skipped unless they are random colour, owned, or
             // DebugShowAllAvatar is on.
-            if (!quest && avatarID != "id_RANDCOLOR" && !purchasable && !DebugShowAllAvatar)
+            if (!quest && avatarID != "id_RANDCOLOR" && !owned && !DebugShowAllAvatar)
                 continue;
 
 			// Challenge-linked avatars are hidden while the challenge AB test is off.
@@ -75,21 +75,21 @@ public class InventoryQuestController : MonoBehaviour
                     itemController.AvatarID = avatarID;
                 }
                 InventoryQuestItemController controller = go.GetComponent<InventoryQuestItemController>();
-                controller.Purchasable = !purchasable;
+                controller.Purchasable = !owned;
 
                 // Selection is only updated for owned avatars. Tiles for unowned avatars stay
                 // unselected.
-                if (purchasable)
+                if (owned)
                 {
-                    bool cond1 = GameManager.instance.avatarIdText == null || GameManager.instance.avatarIdText.Length == 0;
-                    bool cond2 = avatarID == GameManager.instance.avatarIdText;
+                    bool randomColorActive = GameManager.instance.avatarIdText == null || GameManager.instance.avatarIdText.Length == 0;
+                    bool isSelected = avatarID == GameManager.instance.avatarIdText;
 
-                    if (avatarID == "id_RANDCOLOR" && cond1)
+                    if (avatarID == "id_RANDCOLOR" && randomColorActive)
                     {
-                        cond2 = true;
+                        isSelected = true;
                     }
 
-                    controller.Selected = cond2;
+                    controller.Selected = isSelected;
                 }
 
                 // In debug mode, avatars with no quest show as locked, score-style tiles.
