@@ -73,8 +73,7 @@ public class QuestDieOnWallXTimes : Quest
 
     public override int GetRealCurrentState()
     {
-        int a = QuestManager.instance.GetPersistantCounter("wall_death");
-        return a;
+        return QuestManager.instance.GetPersistantCounter("wall_death");
     }
 
 	public override void OnQuestActivate()
@@ -146,8 +145,7 @@ public class QuestDieWithAvatarXTime : Quest
             countedGame = GameManager.instance.nbParties;
             QuestManager.instance.IncrementPersistantCounter("copKilled", 1);
         }
-        int a = QuestManager.instance.GetPersistantCounter("copKilled");
-        return a;
+        return QuestManager.instance.GetPersistantCounter("copKilled");
     }
 }
 
@@ -221,7 +219,7 @@ public class QuestDoXPc : Quest
 
     public override float GetProgressionPercent()
     {
-        return GetCurrentStateFloat() / (float)GetObjectiveForDisplay();
+        return GetCurrentStateFloat() / GetObjectiveForDisplay();
     }
 }
 
@@ -264,8 +262,7 @@ public class QuestKillCop : Quest
 
     public override int GetRealCurrentState()
     {
-        int a = QuestManager.instance.GetPersistantCounter("copKill");
-        return a;
+        return QuestManager.instance.GetPersistantCounter("copKill");
     }
 }
 
@@ -329,8 +326,7 @@ public class QuestKillXPlayer : Quest
     
     public override int GetRealCurrentState()
     {
-        int a = QuestManager.instance.GetPersistantCounter("kills");
-        return a;
+        return QuestManager.instance.GetPersistantCounter("kills");
     }
 }
 
@@ -345,8 +341,7 @@ public class QuestKingslayer : Quest
 
     public override int GetRealCurrentState()
     {
-        int a = (int)QuestManager.instance.GetData("KingSlayer");
-        return a;
+        return (int)QuestManager.instance.GetData("KingSlayer");
     }
 
     public override int GetObjective()
@@ -371,8 +366,7 @@ public class QuestMakeXTurn : Quest
 
     public override int GetRealCurrentState()
     {
-        int a = (int)QuestManager.instance.GetData("NbTurnTail");
-        return a;
+        return (int)QuestManager.instance.GetData("NbTurnTail");
     }
 
     public override int GetObjectiveForDisplay()
@@ -514,9 +508,6 @@ public class QuestPlayBetweenXhAndYh : Quest
 				// Random.Range with ints excludes the maximum, so the hour falls between 8 and 21.
 				// It is rerolled while it equals the current hour.
 				hour = Random.Range (8, 22);
-				int tempHour = hour;
-                System.DateTime dt = System.DateTime.Now;
-                hour = tempHour;
 			} while (hour == System.DateTime.Now.Hour);
             // The hour is stored under a single shared key, and OnQuestActivate clears it so the
             // next activation picks a new hour.
@@ -608,7 +599,7 @@ public class QuestStealXZone : Quest
 
     public override float GetProgressionPercent()
     {
-        return GetCurrentStateFloat() / (float)GetObjectiveForDisplay();
+        return GetCurrentStateFloat() / GetObjectiveForDisplay();
     }
 }
 
@@ -625,8 +616,7 @@ public class QuestSurviveOutside : Quest
     public override int GetRealCurrentState()
     {
         // Seconds spent outside the zone, taken from the data store. A missing value reads as 0.
-        int a = (int)QuestManager.instance.GetData("SecondsHorsZone");
-        return a;
+        return (int)QuestManager.instance.GetData("SecondsHorsZone");
     }
 
 
@@ -654,8 +644,7 @@ public class QuestTakeXCorners : Quest
     public override int GetRealCurrentState()
     {
         // Corners from the data store. A missing value reads as 0.
-        int a = (int)QuestManager.instance.GetData("corner_taken");
-        return a;
+        return (int)QuestManager.instance.GetData("corner_taken");
     }
     
     public override int GetObjectiveForDisplay()

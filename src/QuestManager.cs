@@ -345,7 +345,7 @@ public class QuestManager : MonoBehaviour {
 	public void ForceHideQuestRecap()
 	{
 		if (currentQuestPopup != null)
-			Destroy(currentQuestPopup.gameObject);
+			Destroy(currentQuestPopup);
 	}
 	
 	public void DisplayQuestValide(int questId)
