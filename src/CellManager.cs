@@ -357,15 +357,13 @@ public class CellManager : MonoBehaviour {
     {
         // Pour chaque cellule sur la gauche de la tail on compte
         // s'il il y a des cellules du joueur cela donne une direction
-        int nb = 0;
-        int nbLeft = GetBaseDirRecursive(GetCell(tail.currentCellId), GetCell(tail.currentCellId), playerId, tail.GetComponent<Trail>().relativeLeft, nb);
-        nb = 0;
-        int nbRight = GetBaseDirRecursive(GetCell(tail.currentCellId), GetCell(tail.currentCellId), playerId, tail.GetComponent<Trail>().relativeRight, nb);
+        int nbLeft = GetBaseDirRecursive(GetCell(tail.currentCellId), GetCell(tail.currentCellId), playerId, tail.relativeLeft, 0);
+        int nbRight = GetBaseDirRecursive(GetCell(tail.currentCellId), GetCell(tail.currentCellId), playerId, tail.relativeRight, 0);
 
         if(nbLeft == 0 && nbRight == 0)
         {
-            bool a = GetBaseDirRecursive2(GetCell(tail.currentCellId), GetCell(tail.currentCellId), playerId, tail.GetComponent<Trail>().relativeRight);
-            bool b = GetBaseDirRecursive2(GetCell(tail.currentCellId), GetCell(tail.currentCellId), playerId, tail.GetComponent<Trail>().relativeLeft);
+            bool a = GetBaseDirRecursive2(GetCell(tail.currentCellId), GetCell(tail.currentCellId), playerId, tail.relativeRight);
+            bool b = GetBaseDirRecursive2(GetCell(tail.currentCellId), GetCell(tail.currentCellId), playerId, tail.relativeLeft);
             if (a && !b)
                 return RIGHT;
             if (b && !a)
@@ -425,8 +423,6 @@ public class CellManager : MonoBehaviour {
         if (cell == null)
             return false;
 
-        bool find = false;
-
         if (cell.captured && cell.owner == playerId)
         {
             return true;
@@ -434,8 +430,7 @@ public class CellManager : MonoBehaviour {
 
         Cell nextCell = GetNextCell(dir, cell.id);
         
-        find = GetBaseDirRecursive2(startCell, nextCell, playerId, dir);
-        return find;
+        return GetBaseDirRecursive2(startCell, nextCell, playerId, dir);
     }
 
     /// <summary>
@@ -451,9 +446,7 @@ public class CellManager : MonoBehaviour {
         }
         // Scan for exit / then invalidate
         bool valid = ScanForExitFromCellRecursive(cell, playerId, tailDir);
-        Player player = null;
-        List<Player> players = GameManager.instance.GetPlayers();
-        player = GameManager.instance.GetPlayerById(playerId);
+        Player player = GameManager.instance.GetPlayerById(playerId);
         List<int> scannedCellsList = (List<int>)scannedCells[playerId];
         List<int> playerLostZone = new List<int>();  
         if (valid)
