@@ -332,13 +332,11 @@ public class GameManager : MonoBehaviour
         ModeManager.instance.ChangeMode(ModeManager.GetMode(), false);
 
 
-        string ADid = "00000000-0000-0000-0000-000000000000";
-        string Soomlaid = string.Empty;
         AndroidJavaClass UnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject currentActivity = UnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
         AndroidJavaClass AdvertisingIdClient = new AndroidJavaClass("com.google.android.gms.ads.identifier.AdvertisingIdClient");
         AndroidJavaObject AdInfo = AdvertisingIdClient.CallStatic<AndroidJavaObject>("getAdvertisingIdInfo", currentActivity);
-        Soomlaid = AdInfo.Call<string>("getId").ToString();
+        string Soomlaid = AdInfo.Call<string>("getId").ToString();
         Debug.Log("Soomla : " + Soomlaid);
 
         resetNextInterstitialTime();
@@ -402,7 +400,6 @@ public class GameManager : MonoBehaviour
         {
             Player p = CellManager.instance.mainPlayer.GetComponent<Player>();
 
-            int rank = 0;
             int rankScoreSlotPlayer = 0;
             int maxScore = 0;
             // This sorts the shared list in place by owned cells. UpdateScore re-sorts it by score
@@ -416,7 +413,6 @@ public class GameManager : MonoBehaviour
                 maxScore = Mathf.Max(maxScore, po.score);
                 if (po.playerId == p.playerId)
                 {
-                    rank = rankScoreSlotPlayer;
                     break;
                 }
             }
@@ -466,8 +462,7 @@ public class GameManager : MonoBehaviour
 
             int _bestScore = GetBestScoreToUse();
             int _currentScore = p.ownedCells.Count;
-            int _realHighScore = GetBestScoreToUse();
-            float _scoreToHighScore = _realHighScore;
+            float _scoreToHighScore = GetBestScoreToUse();
 
             scoreOverHighScore.SetActive(true);
             highScore.SetActive(true);
