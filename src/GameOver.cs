@@ -168,7 +168,6 @@ public class GameOver : MonoBehaviour
 
         string nonRoundedString = nonRounded.ToString("F2");
         scoreText.text = nonRoundedString + "%";
-        float barWidth = (310 * (nonRounded / 100));
 
         // Width comes only from the anchors, so sizeDelta x is zeroed and anchorMax x starts at 0.
         // The tween then grows it to the score ratio, so 50% fills half the parent.

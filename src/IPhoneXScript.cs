@@ -9,7 +9,7 @@ public class IPhoneXScript : MonoBehaviour {
 
         // An aspect below 0.5 means the screen is more than twice as tall as it is wide. This runs
         // only once, in Start.
-        if (GetComponent<Camera>().aspect < 0.5f)
+        if (cam.aspect < 0.5f)
         {
             cam.orthographicSize = cam.orthographicSize * 1.214f;
 

@@ -215,7 +215,7 @@ public class UIManager : MonoBehaviour {
 			v = "0" +v;
 		}
 		highScoreText.text = v + "%";
-		float hscale = ((float)percent / 100);
+		float hscale = percent / 100;
 
 		float width = 346.7f * hscale;
 

@@ -26,8 +26,7 @@ namespace Dalmevan
 
 				resultingIndex = index - i;
 
-				string temp = chars[resultingIndex].ToString();
-				resultingValue = temp + resultingValue;
+				resultingValue = chars[resultingIndex].ToString() + resultingValue;
 
 			}
 			return resultingValue;
